@@ -119,6 +119,17 @@ public partial class MainViewModel : ObservableObject
         }
     }
 
+    /// <summary>
+    /// Pushes to the ticked computers. The command stays disabled until the push it awaits ends, so
+    /// the targets are not replaced during a run.
+    /// </summary>
+    [RelayCommand]
+    private async Task PushToSelectedAsync()
+    {
+        Push.PrepareTargets(ComputerList.SelectedComputers);
+        await Push.StartPushCommand.ExecuteAsync(BuildConfiguration());
+    }
+
     public PushConfiguration BuildConfiguration()
     {
         // ToList copies the list, so later adds and removes in the UI don't change this

@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace AthenaADPush;
+
+public partial class App : Application
+{
+}

@@ -1,0 +1,9 @@
+namespace AthenaADPush.Models;
+
+public enum PushStatus
+{
+    Pending,
+    InProgress,
+    Success,
+    Failed
+}

@@ -1,0 +1,29 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using AthenaADPush.Models;
+
+namespace AthenaADPush.ViewModels;
+
+public partial class ComputerListViewModel : ObservableObject
+{
+    [ObservableProperty]
+    private bool _isDiscovering;
+
+    [ObservableProperty]
+    private string _statusMessage = string.Empty;
+
+    public ObservableCollection<AdComputer> Computers { get; } = new();
+
+    /// <summary>The ticked computers, the ones a push goes to.</summary>
+    public IReadOnlyList<AdComputer> SelectedComputers => Computers.Where(c => c.IsSelected).ToList();
+
+    /// <summary>Replaces the shown computers; the grid's collection object stays the same.</summary>
+    public void SetComputers(IReadOnlyList<AdComputer> computers)
+    {
+        Computers.Clear();
+        foreach (var computer in computers)
+        {
+            Computers.Add(computer);
+        }
+    }
+}
