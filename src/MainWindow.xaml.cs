@@ -6,17 +6,15 @@ namespace AthenaADPush;
 
 public partial class MainWindow : Window
 {
-    private readonly MainViewModel _viewModel = new();
-
     public MainWindow()
     {
         InitializeComponent();
-        DataContext = _viewModel;
+        DataContext = new MainViewModel();
     }
 
     // PasswordBox.Password is not a dependency property, so it can't be bound.
     private void OnPasswordChanged(object sender, RoutedEventArgs e)
     {
-        _viewModel.Password = ((PasswordBox)sender).Password;
+        ((MainViewModel)DataContext).Password = ((PasswordBox)sender).Password;
     }
 }

@@ -2,6 +2,9 @@ namespace AthenaADPush.Models;
 
 public class AdComputer
 {
+    // First, so the grid's generated tick column comes first.
+    public bool IsSelected { get; set; }
+
     public string Name { get; set; } = string.Empty;
     public string DistinguishedName { get; set; } = string.Empty;
     public string? OperatingSystem { get; set; }
@@ -10,7 +13,4 @@ public class AdComputer
     public string? Description { get; set; }
     public DateTime? LastLogon { get; set; }
     public DateTime? WhenCreated { get; set; }
-
-    /// <summary>Ticked in the computer grid; the ticked computers are the ones pushed to.</summary>
-    public bool IsSelected { get; set; }
 }

@@ -10,7 +10,6 @@ public class PushConfiguration
     public string Password { get; set; } = string.Empty;
     public int MaxConcurrency { get; set; }
 
-    /// <summary>A class rather than a string, so a TextBox row can edit it in place.</summary>
     public class ServerEntry
     {
         public string Url { get; set; } = string.Empty;

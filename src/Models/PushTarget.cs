@@ -2,9 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace AthenaADPush.Models;
 
-/// <summary>
-/// Status and Message are observable so the target grid shows each change while the push runs.
-/// </summary>
+// Observable, so the target grid shows each change as the push runs.
 public partial class PushTarget : ObservableObject
 {
     public string ComputerName { get; init; } = string.Empty;

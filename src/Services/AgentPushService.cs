@@ -9,9 +9,7 @@ public class AgentPushService : IAgentPushService
     private readonly IRemoteExecutionManager _winrmManager;
 
     public AgentPushService(
-        IRemoteFileService fileService,
-        IRemoteExecutionManager wmiManager,
-        IRemoteExecutionManager winrmManager)
+        IRemoteFileService fileService, IRemoteExecutionManager wmiManager, IRemoteExecutionManager winrmManager)
     {
         _fileService = fileService;
         _wmiManager = wmiManager;
@@ -21,7 +19,7 @@ public class AgentPushService : IAgentPushService
     public async Task PushToTargetsAsync(
         IReadOnlyList<PushTarget> targets, PushConfiguration config, CancellationToken ct)
     {
-        // A semaphore of MaxConcurrency slots: every target starts, but only that many work at once.
+        // Every target starts, but only MaxConcurrency of them hold a slot at once.
         using var slots = new SemaphoreSlim(Math.Max(1, config.MaxConcurrency));
         await Task.WhenAll(targets.Select(target => PushToTargetAsync(target, config, slots, ct)));
     }
@@ -29,8 +27,7 @@ public class AgentPushService : IAgentPushService
     private async Task PushToTargetAsync(
         PushTarget target, PushConfiguration config, SemaphoreSlim slots, CancellationToken ct)
     {
-        // Every failure, cancellation included, is caught here: it ends this target only, and no
-        // exception leaves the run.
+        // A failure, cancellation included, ends this target only; no exception leaves the run.
         try
         {
             await slots.WaitAsync(ct);
@@ -39,12 +36,12 @@ public class AgentPushService : IAgentPushService
                 target.Status = PushStatus.InProgress;
                 target.Message = "Copying the MSI...";
                 string remotePath = await _fileService.CopyToComputerAsync(target.ComputerName, config.MsiPath, ct);
-                string commandLine = BuildCommandLine(remotePath, config);
-
-                target.Message = "Installing through WMI...";
+                string servers = string.Join(",", config.Servers.Select(s => s.Url.Trim()).Where(url => url.Length > 0));
+                string commandLine = $"msiexec /i \"{remotePath}\" /qn REGISTRATION_TOKEN=\"{config.RegistrationToken}\" SERVER_URLS=\"{servers}\"";
                 int code;
                 try
                 {
+                    target.Message = "Installing through WMI...";
                     code = await _wmiManager.ExecuteAsync(target.ComputerName, commandLine, config, ct);
                 }
                 catch (Exception ex) when (ex is not OperationCanceledException)
@@ -66,14 +63,5 @@ public class AgentPushService : IAgentPushService
             target.Status = PushStatus.Failed;
             target.Message = ex.Message;
         }
-    }
-
-    private static string BuildCommandLine(string remotePath, PushConfiguration config)
-    {
-        // Rows left empty in the window are not servers.
-        string servers = string.Join(",", config.Servers
-            .Select(s => s.Url.Trim())
-            .Where(url => url.Length > 0));
-        return $"msiexec /i \"{remotePath}\" /qn REGISTRATION_TOKEN=\"{config.RegistrationToken}\" SERVER_URLS=\"{servers}\"";
     }
 }

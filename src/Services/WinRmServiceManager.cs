@@ -12,12 +12,7 @@ public class WinRmServiceManager : IRemoteExecutionManager
         string credentials = config.Username.Length > 0
             ? $" -u:{(config.Domain.Length > 0 ? $@"{config.Domain}\{config.Username}" : config.Username)} -p:\"{config.Password}\""
             : string.Empty;
-        var startInfo = new ProcessStartInfo("winrs", $"-r:{computerName}{credentials} {commandLine}")
-        {
-            UseShellExecute = false,
-            CreateNoWindow = true
-        };
-
+        var startInfo = new ProcessStartInfo("winrs", $"-r:{computerName}{credentials} {commandLine}") { CreateNoWindow = true };
         using Process process = Process.Start(startInfo)!;
         await process.WaitForExitAsync(ct);
         return process.ExitCode;

@@ -24,11 +24,9 @@ public class WmiServiceManager : IRemoteExecutionManager
             var scope = new ManagementScope($@"\\{computerName}\root\cimv2", options);
             scope.Connect();
 
+            // Create's parameters: CommandLine, CurrentDirectory, ProcessStartupInformation, out ProcessId.
             using var processClass = new ManagementClass(scope, new ManagementPath("Win32_Process"), null);
-            using ManagementBaseObject input = processClass.GetMethodParameters("Create");
-            input["CommandLine"] = commandLine;
-            using ManagementBaseObject output = processClass.InvokeMethod("Create", input, null);
-            return Convert.ToInt32(output["ReturnValue"]);
+            return Convert.ToInt32(processClass.InvokeMethod("Create", new object?[] { commandLine, null, null, null }));
         }, ct);
     }
 }

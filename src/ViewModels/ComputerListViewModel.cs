@@ -14,10 +14,8 @@ public partial class ComputerListViewModel : ObservableObject
 
     public ObservableCollection<AdComputer> Computers { get; } = new();
 
-    /// <summary>The ticked computers, the ones a push goes to.</summary>
     public IReadOnlyList<AdComputer> SelectedComputers => Computers.Where(c => c.IsSelected).ToList();
 
-    /// <summary>Replaces the shown computers; the grid's collection object stays the same.</summary>
     public void SetComputers(IReadOnlyList<AdComputer> computers)
     {
         Computers.Clear();

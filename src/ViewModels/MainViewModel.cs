@@ -119,10 +119,7 @@ public partial class MainViewModel : ObservableObject
         }
     }
 
-    /// <summary>
-    /// Pushes to the ticked computers. The command stays disabled until the push it awaits ends, so
-    /// the targets are not replaced during a run.
-    /// </summary>
+    // Disabled while the push it awaits runs, so the targets are not replaced mid-run.
     [RelayCommand]
     private async Task PushToSelectedAsync()
     {
