@@ -13,7 +13,7 @@ public class AdDiscoveryService : IAdDiscoveryService
         return Task.Run(() =>
         {
             var results = new List<AdComputer>();
-            string ldapPath = domainName != null ? $"LDAP://{domainName}" : null!;
+            string? ldapPath = domainName != null ? $"LDAP://{domainName}" : null;
 
             using DirectoryEntry root = ldapPath != null
                 ? new DirectoryEntry(ldapPath)
